@@ -26,3 +26,10 @@ public enum GroupMode
     Artist,
     Album
 }
+
+public enum RepeatMode
+{
+    None,
+    All,
+    One
+}
