@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices.WindowsRuntime;
-using Windows.Foundation;
 using Windows.Media;
 using Windows.Storage.Streams;
 using BlueMusic.Models;

@@ -1,6 +1,3 @@
-using System.Collections.Concurrent;
-using System.Text.Json;
-using System.Windows;
 using System.Windows.Media;
 
 namespace BlueMusic.Services;
